@@ -98,6 +98,7 @@ public class GameUI : MonoBehaviour {
     {
         myMoney += 1000;
         poses.text = myMoney.ToString();
+        SaveMyMoney();
     }
 
     public void SaveMyMoney()
@@ -114,8 +115,7 @@ public class GameUI : MonoBehaviour {
         // Saves the balance every 30 seconds, first after 30, so a crash loses at most about 30
         // seconds of coin changes.
         InvokeRepeating("SaveMyMoney", 30, 30);
-        // Adds a 1000 coin bonus after 50 seconds, then every 60; it is only persisted by the next
-        // save.
+        // Adds a 1000 coin bonus after 50 seconds, then every 60.
         InvokeRepeating("SetAndSaveMyMoneyTime", 50, 60);
 
         control = PlayerPrefs.GetString("ControlMode");
