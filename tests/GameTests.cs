@@ -81,7 +81,7 @@ public class GameTests
     {
         var ui = LoadRace();
         var shown = "";
-        while (!ui.gameStart)
+        for (var frame = 0; frame < 30 && !ui.gameStart; frame++)
         {
             Run(1);
             if (!shown.EndsWith(ui.startTimeUI.text + "|"))
