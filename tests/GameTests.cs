@@ -72,7 +72,7 @@ public class GameTests
         Engine.DrawGizmos();
         Assert.Contains("ray from (1.00, 2.00, 3.00) along (0.50, 0.00, 0.00)", drawn.ToString());
         Assert.Contains("size (2.00, 2.00, 2.00)", drawn.ToString());
-        Assert.Equal(Matrix4x4.TRS(new Vector3(1, 2, 3), gizmo.transform.rotation, new Vector3(2, 2, 2)), Gizmos.matrix);
+        Assert.Equal(Matrix4x4.TRS(new Vector3(1, 2, 3), gizmo.transform.rotation, Vector3.one), Gizmos.matrix);
         Assert.Equal(gizmo.GColor, Gizmos.color);
     }
 

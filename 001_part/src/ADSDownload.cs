@@ -51,7 +51,7 @@ public class ADSDownload : MonoBehaviour
             {
                 this.adsDelay = 30;
             }
-            else if (this.adsDelay > 200)
+            else if (this.adsDelay > 180)
             {
                 this.adsDelay = 180;
             }

@@ -13,7 +13,7 @@ public class GizmoObject : MonoBehaviour {
         var direction = transform.TransformDirection(Vector3.forward) / 2;
         Gizmos.DrawRay(transform.position, direction);
         // Setting the matrix makes the cube follow the object's rotation.
-        Matrix4x4 rotationMatrix = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one * GSize);
+        Matrix4x4 rotationMatrix = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
         Gizmos.matrix = rotationMatrix;
         Gizmos.DrawCube(Vector3.zero, Vector3.one * GSize);
     }
