@@ -8,10 +8,10 @@ public class ADSDownload : MonoBehaviour
 {
     private string AdsLink;
 
-    private string downloadedLink;
+    private string downloadedText;
     private int adsDelay;
     private WWW wwwLink;
-    private bool onceBln;
+    private bool delaySaved;
     public ADSDownload()
     {
         AdsLink = "https://www.dropbox.com/s/placeholder/ads.txt?dl=1";
@@ -27,10 +27,10 @@ public class ADSDownload : MonoBehaviour
         {
             wwwLink = new WWW(AdsLink);
             yield return wwwLink;
-            downloadedLink = wwwLink.text;
+            downloadedText = wwwLink.text;
             try
             {
-                adsDelay = UnityBuiltins.parseInt((downloadedLink));
+                adsDelay = UnityBuiltins.parseInt(downloadedText);
             }
             catch (Exception e)
             {
@@ -42,10 +42,9 @@ public class ADSDownload : MonoBehaviour
     }
     public virtual void Update()
     {
-        var isTrue = true;
-        // Waits until the download finishes in Start, then clamps and saves once; onceBln blocks
+        // Waits until the download finishes in Start, then clamps and saves once; delaySaved blocks
         // repeats.
-        if ((downloadedLink != null) && (onceBln != isTrue))
+        if (downloadedText != null && !delaySaved)
         {
             if (this.adsDelay < 30)
             {
@@ -56,8 +55,8 @@ public class ADSDownload : MonoBehaviour
                 this.adsDelay = 180;
             }
             PlayerPrefs.SetInt("AdsDelay", this.adsDelay);
-            onceBln = true;
-            Debug.Log((adsDelay));
+            delaySaved = true;
+            Debug.Log(adsDelay);
         }
     }
     public virtual void Main() { }
