@@ -137,11 +137,11 @@ public class GameUI : MonoBehaviour {
         }
 
         // Stored 0 means on, so a missing key (read as 0) leaves sound enabled.
-        audioToggle.isOn = PlayerPrefs.GetInt("AudioActive") == 0 ? true : false;
+        audioToggle.isOn = PlayerPrefs.GetInt("AudioActive") == 0;
         AudioListener.volume = PlayerPrefs.GetInt("AudioActive") == 0 ? 1 : 0;
 
-        musicToggle.isOn = PlayerPrefs.GetInt("MusicActive") == 0 ? true : false;
-        Music.mute = PlayerPrefs.GetInt("MusicActive") == 0 ? false : true;
+        musicToggle.isOn = PlayerPrefs.GetInt("MusicActive") == 0;
+        Music.mute = PlayerPrefs.GetInt("MusicActive") != 0;
        
 
         // A missing key gives 0 laps.
@@ -252,7 +252,7 @@ public class GameUI : MonoBehaviour {
                 startTimeUI.text = "Go !";
                 // Fades toward transparent by a fraction of the remaining gap each frame, so it
                 // never quite reaches zero alpha.
-                startTimeUI.color = (Color.Lerp(startTimeUI.color, new Color(0, 0, 0, 0), Time.deltaTime * 5));
+                startTimeUI.color = Color.Lerp(startTimeUI.color, new Color(0, 0, 0, 0), Time.deltaTime * 5);
             }
             else
             {
